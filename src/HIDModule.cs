@@ -1,7 +1,7 @@
 using System.Windows.Automation;
 using Microsoft.Practices.Composite.Modularity;
 using Microsoft.Practices.Composite.Regions;
-using Microsoft.Practices.Unity;
+using Unity;
 using Win7UI.Infrastructure;
 using System.Windows;
 
