@@ -377,6 +377,7 @@ namespace Prism.Modules.Hid
                     // Clearing the trigger on CONNECTED and DISCONNECTED re-enables the button.
                     // CONNECTING sets it, which keeps the button disabled.
                     HidTrigged = false;
+                    SynchronizationContext.Post(delegate { addNotifyIcon(); }, null);
 
                     m_eventAgg.GetEvent<ViewRequestedEvent>().Publish("endConnecting");
                     break;
@@ -385,6 +386,7 @@ namespace Prism.Modules.Hid
                     HidStatus = DeviceConnectionStatus.DEVCIE_STATE_DISCONNECT;
                     labelHidStatus = DeviceConnectionStatus.STATUS_DISCONNECTED;
                     HidTrigged = false;
+                    SynchronizationContext.Post(delegate { hideNotifyIcon(); }, null);
 
 
                     m_eventAgg.GetEvent<ViewRequestedEvent>().Publish("endConnecting");
