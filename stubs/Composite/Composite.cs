@@ -129,7 +129,7 @@ namespace Microsoft.Practices.Composite.Presentation.Commands
 
         public bool CanExecute(object parameter)
         {
-            return this.canExecuteMethod == null || this.canExecuteMethod((T)parameter);
+            return this.canExecuteMethod((T)parameter);
         }
 
         public void Execute(object parameter)
