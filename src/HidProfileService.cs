@@ -93,7 +93,7 @@ namespace Prism.Modules.Hid
 
         /// <summary>
         /// Starts true, so the tray menu offers the first choice of localRemote. It turns false
-        /// only after HID_REMOTEWAKEUPSUCCESS, and nothing in this class sets it back to true.
+        /// after HID_REMOTEWAKEUPSUCCESS, and back to true when the menu sends HID_NORMAL.
         /// </summary>
         private bool isRemote = true;
         public HidProfileService(IEventAggregator eventAggregator)
@@ -111,13 +111,11 @@ namespace Prism.Modules.Hid
             // OnCommApiNotify drops events for any other address.
             this.addr.rgBytes = CommApi.ToRaw8BloothAddress(ApplicationInfo.Instance.Address.addr);
             Client = new HidClient();
+            m_eventAgg = eventAggregator;
             // The handler is subscribed before HID_INIT is sent, so an event that comes back right
             // after the init is not lost.
             Client.OnHidEvent += this.OnCommApiNotify;
             SendCmd(HidEvent.HID_INIT);
-            // m_eventAgg is assigned only after HID_INIT is sent. An event that reaches Update
-            // before this line would hit a null aggregator.
-            m_eventAgg = eventAggregator;
         }
         #endregion
 
@@ -319,6 +317,7 @@ namespace Prism.Modules.Hid
                     else
                     {
                         SendCmd(HidEvent.HID_NORMAL);
+                        isRemote = true;
                     }
                     
                     break;
@@ -342,9 +341,10 @@ namespace Prism.Modules.Hid
 
         private void FireHidStatusChanged()
         {
-            if (onHidStatusChanged != null)
+            ProfilePropertyChanged handler = onHidStatusChanged;
+            if (handler != null)
             {
-                onHidStatusChanged();
+                handler();
             }
         }
 
