@@ -9,9 +9,7 @@ using System.Windows.Resources;
 using CommApiInterop;
 using CommApiInterop.BtvSdk;
 using Win7UI.Infrastructure;
-using Rect = System.Windows.Rect;
-using Resources = System.Drawing.Icon;
-using Rectangle = System.Drawing.Rectangle;
+using Icon = System.Drawing.Icon;
 using Microsoft.Practices.Composite.Events;
 
 namespace Prism.Modules.Hid
@@ -218,7 +216,7 @@ namespace Prism.Modules.Hid
 
             var resourceUri = new Uri(@"pack://application:,,,/Win7UI.Infrastructure;component/Resources/Icons/KEYBOARD.ico", UriKind.RelativeOrAbsolute);
             StreamResourceInfo streamInfo = System.Windows.Application.GetResourceStream(resourceUri);
-            nIcon.Icon = new Resources(streamInfo.Stream);
+            nIcon.Icon = new Icon(streamInfo.Stream);
             for (int i = 0; i < menuTexts.Length; i++)
             {
                 if (menuTexts[i] == null) continue;
@@ -353,7 +351,7 @@ namespace Prism.Modules.Hid
             // The raw notification is copied into an HidEvt, which is packed with no padding to
             // match the sender's layout.
             HidEvt ev = CommApi.ToStructure<HidEvt>(param, paramSize);
-            if (!(ev.Event.btAddr.addr).SequenceEqual(ApplicationInfo.Instance.Address.addr))
+            if (!ev.Event.btAddr.addr.SequenceEqual(ApplicationInfo.Instance.Address.addr))
             {
                 return;
             }
