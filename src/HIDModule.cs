@@ -7,7 +7,7 @@ using System.Windows;
 
 namespace Prism.Modules.Hid
 {
-    [ModuleAttribute(ModuleName = "HidModule")]
+    [Module(ModuleName = "HidModule")]
     public class HIDModule : IModule
     {
         /// <summary>
@@ -23,7 +23,7 @@ namespace Prism.Modules.Hid
         }
 
         /// <summary>
-        /// initialize moudle,add the view into HIDModule's frotal 
+        /// Initializes the module: adds its view to the shell's workspace region.
         /// </summary>
         public void Initialize()
         {
