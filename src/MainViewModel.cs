@@ -3,8 +3,6 @@ using System.Windows;
 using System.Windows.Threading;
 using Microsoft.Practices.Composite.Presentation.Commands;
 using Win7UI.Infrastructure;
-using Points = System.Drawing.Point;
-using Rectangle = System.Drawing.Rectangle;
 using Microsoft.Practices.Composite.Events;
 
 
@@ -47,8 +45,6 @@ namespace Prism.Modules.Hid
             get;
             set;
         }
-
-        private delegate void ProfilePropertyChangedDelegate();
 
         private void OnHidStatusChanged()
         {
@@ -130,8 +126,8 @@ namespace Prism.Modules.Hid
             {
                 // The device is shown only when the major class of its class-of-device is 1 or 2
                 // and the local stack supports profile 0x1114.
-                if (((Win7UI.Infrastructure.CommData.GET_COD_MAJOR(ApplicationInfo.Instance.DeviceInfo.DeviceClass)) != 1 &&
-                    (Win7UI.Infrastructure.CommData.GET_COD_MAJOR(ApplicationInfo.Instance.DeviceInfo.DeviceClass)) != 2))
+                if (CommData.GET_COD_MAJOR(ApplicationInfo.Instance.DeviceInfo.DeviceClass) != 1 &&
+                    CommData.GET_COD_MAJOR(ApplicationInfo.Instance.DeviceInfo.DeviceClass) != 2)
                 {
                     return System.Windows.Visibility.Collapsed;
                 }
